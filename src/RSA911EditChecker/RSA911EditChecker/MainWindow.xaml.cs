@@ -204,6 +204,7 @@ namespace RSA911EditChecker
         }
         private async Task<string> ProcessFile(string fileName, bool extractContainsHeaderRow, bool showAllErrors)
         {
+            errorMessage = "";
             string result = "";
             await Task.Run(() =>
             {
