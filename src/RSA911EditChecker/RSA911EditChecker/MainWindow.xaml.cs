@@ -245,8 +245,10 @@ namespace RSA911EditChecker
                         }
                         catch (Exception e2)
                         {
+                            errorMessage = "Could not load the extract into the database: " + e2.Message;
                             logger.Error(e2.Message);
                             WriteEvent(e2.Message);
+                            return;
                         }
 
                         List<string> rulesPath = new List<string>();
