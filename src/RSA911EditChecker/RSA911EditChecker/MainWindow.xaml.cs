@@ -41,7 +41,7 @@ namespace RSA911EditChecker
 
         private DataTable rulesResults = new DataTable();
         DataTable csvData = new DataTable();
-        DataTable csvFIPCodeData = new DataTable();
+        DataTable csvFIPSCodeData = new DataTable();
 
         private string errorMessage;
 
@@ -211,7 +211,7 @@ namespace RSA911EditChecker
                 //Start the stopwatch
                 Stopwatch stopWatch = Stopwatch.StartNew();
 
-                csvFIPCodeData = Files.ReadFIPSCOdeCsvFile("FIPSCodes.csv", false, ref errorMessage);
+                csvFIPSCodeData = Files.ReadFIPSCodeCsvFile("FIPSCodes.csv", false, ref errorMessage);
                 
                 //Now, read the csv file to check
                 csvData = Files.ReadCsvFile(fileName, extractContainsHeaderRow, ref errorMessage);
@@ -241,7 +241,7 @@ namespace RSA911EditChecker
 
                         //Load the csv data into sql server for storage
                         try { 
-                            Sql.InsertDataIntoSql(csvData, csvFIPCodeData, connection);
+                            Sql.InsertDataIntoSql(csvData, csvFIPSCodeData, connection);
                         }
                         catch (Exception e2)
                         {

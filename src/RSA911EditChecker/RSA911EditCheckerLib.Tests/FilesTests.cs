@@ -24,10 +24,10 @@ namespace RSA911EditCheckerLib.Tests
         }
 
         [Fact]
-        public void ReadFIPSCOdeCsvFile_ReadsTheShippedFile_CodesAsText()
+        public void ReadFIPSCodeCsvFile_ReadsTheShippedFile_CodesAsText()
         {
             string errorMessage = null;
-            DataTable fipsData = Files.ReadFIPSCOdeCsvFile("FIPSCodes.csv", false, ref errorMessage);
+            DataTable fipsData = Files.ReadFIPSCodeCsvFile("FIPSCodes.csv", false, ref errorMessage);
 
             Assert.Null(errorMessage);
             Assert.Equal("01001", fipsData.Rows[0]["FIPSCode"]);
@@ -38,7 +38,7 @@ namespace RSA911EditCheckerLib.Tests
         public void Readers_MissingFile_SetErrorMessageNamingIt_AndLaterReadsKeepIt()
         {
             string errorMessage = null;
-            DataTable fipsData = Files.ReadFIPSCOdeCsvFile("Missing FIPS.csv", false, ref errorMessage);
+            DataTable fipsData = Files.ReadFIPSCodeCsvFile("Missing FIPS.csv", false, ref errorMessage);
             Assert.Contains("Missing FIPS.csv", errorMessage);
             Assert.Equal(0, fipsData.Rows.Count);
 

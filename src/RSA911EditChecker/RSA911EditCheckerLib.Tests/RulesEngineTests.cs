@@ -39,7 +39,7 @@ namespace RSA911EditCheckerLib.Tests
 
             string errorMessage = null;
             Sql.SqlTableName = "RSA911Extract";
-            DataTable fipsData = Files.ReadFIPSCOdeCsvFile("FIPSCodes.csv", false, ref errorMessage);
+            DataTable fipsData = Files.ReadFIPSCodeCsvFile("FIPSCodes.csv", false, ref errorMessage);
             DataTable csvData = TestExtract.ReadNumbered(ref errorMessage);
             int totalEditChecks = 0;
             int totalErrors = 0;

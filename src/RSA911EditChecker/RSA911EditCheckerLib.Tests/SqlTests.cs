@@ -22,7 +22,7 @@ namespace RSA911EditCheckerLib.Tests
             string errorMessage = null;
             Sql.SqlTableName = "RSA911Extract";
             DataTable csvData = TestExtract.ReadNumbered(ref errorMessage);
-            DataTable fipsData = Files.ReadFIPSCOdeCsvFile("FIPSCodes.csv", false, ref errorMessage);
+            DataTable fipsData = Files.ReadFIPSCodeCsvFile("FIPSCodes.csv", false, ref errorMessage);
 
             using (SqliteConnection connection = new SqliteConnection("Data Source=:memory:"))
             {

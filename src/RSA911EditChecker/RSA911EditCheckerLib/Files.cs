@@ -24,7 +24,7 @@ namespace RSA911EditCheckerLib
             return ReadCsv(fileName, hasHeaderRow, ref errorMessage);
         }
 
-        public static DataTable ReadFIPSCOdeCsvFile(string fileName, bool hasHeaderRow, ref string errorMessage)
+        public static DataTable ReadFIPSCodeCsvFile(string fileName, bool hasHeaderRow, ref string errorMessage)
         {
             return ReadCsv(fileName, hasHeaderRow, ref errorMessage, "FIPSCode", "CountyName");
         }
