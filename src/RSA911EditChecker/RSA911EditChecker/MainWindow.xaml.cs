@@ -257,7 +257,7 @@ namespace RSA911EditChecker
                         {
                             if (theItem.Checked)
                             {
-                                rulesPath.Add(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + RSAEditCheckerRulesRootFolder + theItem.TheValue);
+                                rulesPath.Add(RSARulesRoot + theItem.TheValue);
                             }
                         }
 
@@ -513,7 +513,7 @@ namespace RSA911EditChecker
                     File.Delete(zipPath);
                 }
 
-                RulesXml.RsaRules serverRulesRoot = RulesEngine.ReadServerFirstRule(RSARulesRoot + "Server\\RSA Edit Checks\\" + RSAFirstRuleFile);
+                RulesXml.RsaRules serverRulesRoot = RulesEngine.ReadServerFirstRule(RSARulesRoot + "Server\\" + RSAEditChecks + "\\" + RSAFirstRuleFile);
 
                 if (RulesXml.RSARulesModifiedDate != serverRulesRoot.ModifiedDate)
                 {
